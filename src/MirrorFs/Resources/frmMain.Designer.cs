@@ -600,7 +600,7 @@ namespace MirrorFs
         {
             try
             {
-                using (Stream stream = File.Open(Program.AppPath + "\\drives.xml", FileMode.Create))
+                using (Stream stream = File.Open(Program.AppPath + "drives.xml", FileMode.Create))
                 {
                     XmlSerializer xmlSerializer = new XmlSerializer(typeof(List<Drive>));
                     xmlSerializer.Serialize(stream, this.lstDrives);
@@ -615,7 +615,7 @@ namespace MirrorFs
         {
             try
             {
-                string text = Program.AppPath + "\\drives.xml";
+                string text = Program.AppPath + "drives.xml";
                 if (!File.Exists(text))
                 {
                     return;
@@ -667,7 +667,5 @@ namespace MirrorFs
         private void frmMain_Load(object sender, EventArgs e)
         {
         }
-
-        private static string AppPath = AppDomain.CurrentDomain.BaseDirectory + (AppDomain.CurrentDomain.BaseDirectory.EndsWith(Convert.ToString(Path.DirectorySeparatorChar)) ? "" : Convert.ToString(Path.DirectorySeparatorChar));
     }
 }
