@@ -640,13 +640,13 @@ namespace MirrorFs
 
         private void registerInAutostartToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            RegistryKey registryKey = Registry.CurrentUser.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", true);
+            RegistryKey registryKey = Registry.CurrentUser.CreateSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run");
             registryKey.SetValue("MirrorFs", Application.ExecutablePath.ToString() + " --hide");
         }
 
         private void deleteFromAutostartToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            RegistryKey registryKey = Registry.CurrentUser.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", true);
+            RegistryKey registryKey = Registry.CurrentUser.CreateSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run");
             registryKey.DeleteValue("MirrorFs", false);
         }
 
