@@ -108,19 +108,33 @@ namespace MirrorFs.Tests
 
     public class FrmMainTests : MirrorFsFixture
     {
-        [Fact]
-        public void StartWithHideKeepsRunningInTheTray()
+        private bool Start(params string[] args)
         {
+            bool visible = true;
+            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
+            timer.Interval = 500;
+            timer.Tick += delegate
+            {
+                timer.Stop();
+                visible = Application.OpenForms.OfType<frmMain>().Single(f => f != this.form).Visible;
+                Application.ExitThread();
+            };
+            timer.Start();
+            Program.Main(args);
+            return visible;
+        }
+
+        [Fact]
+        public void StartShowsTheWindowOrWithHideOnlyTheTray()
+        {
+            Assert.True(this.Start());
+            Assert.False(this.Start("--hide"));
+            Assert.Equal(23, this.Get<ComboBox>("cmbMountTo").Items.Count);
             using (Process process = Process.Start("mono", "\"" + typeof(frmMain).Assembly.Location + "\" --hide"))
             {
                 Assert.False(process.WaitForExit(4000));
                 process.Kill();
             }
-            frmMain hidden = new frmMain(true);
-            hidden.Show();
-            Assert.False(hidden.Visible);
-            Assert.Equal(23, this.Get<ComboBox>("cmbMountTo").Items.Count);
-            hidden.Dispose();
         }
 
         [Fact]
