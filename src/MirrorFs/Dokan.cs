@@ -113,11 +113,12 @@ namespace MirrorFs
         {
             string path = this.GetPath(fileName);
             bool exists = File.Exists(path);
-            if (info.IsDirectory || Directory.Exists(path))
+            bool directory = Directory.Exists(path);
+            if (info.IsDirectory || directory)
             {
                 if (mode == FileMode.CreateNew)
                 {
-                    if (exists || Directory.Exists(path))
+                    if (exists || directory)
                     {
                         return DokanResult.FileExists;
                     }
@@ -127,7 +128,7 @@ namespace MirrorFs
                     }
                     Directory.CreateDirectory(path);
                 }
-                else if (!Directory.Exists(path))
+                else if (!directory)
                 {
                     return exists ? DokanResult.NotADirectory : DokanResult.PathNotFound;
                 }
@@ -273,16 +274,20 @@ namespace MirrorFs
             {
                 return DokanResult.AccessDenied;
             }
+            if (this.drive.FixedFileTimes)
+            {
+                return DokanResult.Success;
+            }
             string path = this.GetPath(fileName);
-            if (!this.drive.FixedFileTimes && creationTime.HasValue)
+            if (creationTime.HasValue)
             {
                 Directory.SetCreationTime(path, creationTime.Value);
             }
-            if (!this.drive.FixedFileTimes && lastAccessTime.HasValue)
+            if (lastAccessTime.HasValue)
             {
                 Directory.SetLastAccessTime(path, lastAccessTime.Value);
             }
-            if (!this.drive.FixedFileTimes && lastWriteTime.HasValue)
+            if (lastWriteTime.HasValue)
             {
                 Directory.SetLastWriteTime(path, lastWriteTime.Value);
             }
