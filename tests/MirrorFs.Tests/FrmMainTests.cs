@@ -178,6 +178,9 @@ namespace MirrorFs.Tests
             Assert.False(this.form.Visible);
             this.Get<ToolStripMenuItem>("showWindowToolStripMenuItem").PerformClick();
             Assert.True(this.form.Visible);
+            FormClosingEventArgs shutdown = new FormClosingEventArgs(CloseReason.WindowsShutDown, false);
+            typeof(frmMain).GetMethod("frmMain_FormClosing", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(this.form, new object[] { this.form, shutdown });
+            Assert.False(shutdown.Cancel);
         }
 
         [Fact]

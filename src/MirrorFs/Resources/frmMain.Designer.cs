@@ -474,6 +474,10 @@ namespace MirrorFs
 
         private void frmMain_FormClosing(object sender, FormClosingEventArgs e)
         {
+            if (e.CloseReason != CloseReason.UserClosing)
+            {
+                return;
+            }
             e.Cancel = true;
             base.Hide();
         }
