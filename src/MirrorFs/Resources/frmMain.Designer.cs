@@ -68,7 +68,7 @@ namespace MirrorFs
 
         private ToolStripMenuItem deleteFromAutostartToolStripMenuItem;
 
-        private ToolStripMenuItem toolStripMenuItem1;
+        private ToolStripMenuItem helpToolStripMenuItem;
 
         private ToolStripMenuItem aboutToolStripMenuItem;
 
@@ -76,7 +76,7 @@ namespace MirrorFs
 
         private NumericUpDown numBuffer;
 
-        private Label label1;
+        private Label lblBuffer;
 
         private WebBrowser wbbrowser;
 
@@ -114,7 +114,7 @@ namespace MirrorFs
             this.wbbrowser = new WebBrowser();
             this.grpBuffering = new GroupBox();
             this.numBuffer = new NumericUpDown();
-            this.label1 = new Label();
+            this.lblBuffer = new Label();
             this.chkNoIndexing = new CheckBox();
             this.chkFakeEncryption = new CheckBox();
             this.chkFakeCompressed = new CheckBox();
@@ -137,7 +137,7 @@ namespace MirrorFs
             this.fileToolStripMenuItem = new ToolStripMenuItem();
             this.registerInAutostartToolStripMenuItem = new ToolStripMenuItem();
             this.deleteFromAutostartToolStripMenuItem = new ToolStripMenuItem();
-            this.toolStripMenuItem1 = new ToolStripMenuItem();
+            this.helpToolStripMenuItem = new ToolStripMenuItem();
             this.aboutToolStripMenuItem = new ToolStripMenuItem();
             this.splitContainer1.Panel1.SuspendLayout();
             this.splitContainer1.Panel2.SuspendLayout();
@@ -206,7 +206,7 @@ namespace MirrorFs
             this.wbbrowser.ScriptErrorsSuppressed = true;
             resources.ApplyResources(this.grpBuffering, "grpBuffering");
             this.grpBuffering.Controls.Add(this.numBuffer);
-            this.grpBuffering.Controls.Add(this.label1);
+            this.grpBuffering.Controls.Add(this.lblBuffer);
             this.grpBuffering.Name = "grpBuffering";
             this.grpBuffering.TabStop = false;
             resources.ApplyResources(this.numBuffer, "numBuffer");
@@ -225,8 +225,8 @@ namespace MirrorFs
                 0,
                 0
             });
-            resources.ApplyResources(this.label1, "label1");
-            this.label1.Name = "label1";
+            resources.ApplyResources(this.lblBuffer, "lblBuffer");
+            this.lblBuffer.Name = "lblBuffer";
             resources.ApplyResources(this.chkNoIndexing, "chkNoIndexing");
             this.chkNoIndexing.Name = "chkNoIndexing";
             this.chkNoIndexing.UseVisualStyleBackColor = true;
@@ -278,14 +278,14 @@ namespace MirrorFs
             this.lblSource.Name = "lblSource";
             resources.ApplyResources(this.ntfMirrorFs, "ntfMirrorFs");
             this.ntfMirrorFs.ContextMenuStrip = this.cntMirrorFs;
-            this.ntfMirrorFs.DoubleClick += this.ntfMegaDrive_DoubleClick;
+            this.ntfMirrorFs.DoubleClick += this.ntfMirrorFs_DoubleClick;
             resources.ApplyResources(this.cntMirrorFs, "cntMirrorFs");
             this.cntMirrorFs.Items.AddRange(new ToolStripItem[2]
             {
                 this.showWindowToolStripMenuItem,
                 this.exitToolStripMenuItem
             });
-            this.cntMirrorFs.Name = "cntMegaDrive";
+            this.cntMirrorFs.Name = "cntMirrorFs";
             resources.ApplyResources(this.showWindowToolStripMenuItem, "showWindowToolStripMenuItem");
             this.showWindowToolStripMenuItem.Name = "showWindowToolStripMenuItem";
             this.showWindowToolStripMenuItem.Click += this.showWindowToolStripMenuItem_Click;
@@ -296,7 +296,7 @@ namespace MirrorFs
             this.mnuStrip.Items.AddRange(new ToolStripItem[2]
             {
                 this.fileToolStripMenuItem,
-                this.toolStripMenuItem1
+                this.helpToolStripMenuItem
             });
             this.mnuStrip.Name = "mnuStrip";
             resources.ApplyResources(this.fileToolStripMenuItem, "fileToolStripMenuItem");
@@ -312,12 +312,12 @@ namespace MirrorFs
             resources.ApplyResources(this.deleteFromAutostartToolStripMenuItem, "deleteFromAutostartToolStripMenuItem");
             this.deleteFromAutostartToolStripMenuItem.Name = "deleteFromAutostartToolStripMenuItem";
             this.deleteFromAutostartToolStripMenuItem.Click += this.deleteFromAutostartToolStripMenuItem_Click;
-            resources.ApplyResources(this.toolStripMenuItem1, "toolStripMenuItem1");
-            this.toolStripMenuItem1.DropDownItems.AddRange(new ToolStripItem[1]
+            resources.ApplyResources(this.helpToolStripMenuItem, "helpToolStripMenuItem");
+            this.helpToolStripMenuItem.DropDownItems.AddRange(new ToolStripItem[1]
             {
                 this.aboutToolStripMenuItem
             });
-            this.toolStripMenuItem1.Name = "toolStripMenuItem1";
+            this.helpToolStripMenuItem.Name = "helpToolStripMenuItem";
             resources.ApplyResources(this.aboutToolStripMenuItem, "aboutToolStripMenuItem");
             this.aboutToolStripMenuItem.Name = "aboutToolStripMenuItem";
             this.aboutToolStripMenuItem.Click += this.aboutToolStripMenuItem_Click;
@@ -594,7 +594,7 @@ namespace MirrorFs
             base.Show();
         }
 
-        private void ntfMegaDrive_DoubleClick(object sender, EventArgs e)
+        private void ntfMirrorFs_DoubleClick(object sender, EventArgs e)
         {
             this.hide = false;
             base.Show();
