@@ -375,28 +375,27 @@ namespace MirrorFs
 
         private void RefreshLocalDrives()
         {
-            string text = "defghijklmnopqrstuvwxyz";
+            string letters = "defghijklmnopqrstuvwxyz";
             DriveInfo[] drives = DriveInfo.GetDrives();
             this.cmbMountTo.Items.Clear();
-            for (int i = 0; i < text.Length; i++)
+            for (int i = 0; i < letters.Length; i++)
             {
-                bool flag = false;
-                DriveInfo[] array = drives;
-                foreach (DriveInfo driveInfo in array)
+                bool taken = false;
+                foreach (DriveInfo driveInfo in drives)
                 {
-                    if (driveInfo.Name.ToLower().StartsWith(Convert.ToString(text[i])))
+                    if (driveInfo.Name.ToLower().StartsWith(Convert.ToString(letters[i])))
                     {
-                        flag = true;
+                        taken = true;
                         break;
                     }
                 }
-                if (this.hasDrive(text[i]))
+                if (this.hasDrive(letters[i]))
                 {
-                    flag = false;
+                    taken = false;
                 }
-                if (!flag)
+                if (!taken)
                 {
-                    this.cmbMountTo.Items.Add(text[i] + ":\\");
+                    this.cmbMountTo.Items.Add(letters[i] + ":\\");
                 }
             }
             if (this.cmbMountTo.Items.Count > 0 && this.cmbMountTo.SelectedIndex == -1)
@@ -407,9 +406,9 @@ namespace MirrorFs
 
         private bool hasDrive(char c)
         {
-            foreach (Drive lstDrive in this.lstDrives)
+            foreach (Drive item in this.lstDrives)
             {
-                if (char.ToLower(lstDrive.DriveLetter) == char.ToLower(c))
+                if (char.ToLower(item.DriveLetter) == char.ToLower(c))
                 {
                     return true;
                 }
@@ -487,9 +486,9 @@ namespace MirrorFs
             this.ntfMirrorFs.Visible = false;
             this.saveDrives();
             this.closing = true;
-            for (int num = this.lstDrives.Count - 1; num >= 0; num += -1)
+            for (int i = this.lstDrives.Count - 1; i >= 0; i--)
             {
-                this.Unmount(this.lstDrives[num]);
+                this.Unmount(this.lstDrives[i]);
             }
             Environment.Exit(0);
         }
@@ -501,10 +500,10 @@ namespace MirrorFs
             {
                 return;
             }
-            Drive drive2 = this.getDrive(drive.DriveLetter);
-            if (drive2 != null)
+            Drive mapped = this.getDrive(drive.DriveLetter);
+            if (mapped != null)
             {
-                this.Unmount(drive2);
+                this.Unmount(mapped);
             }
             this.lstDrives.Add(drive);
             drive.Thread = new Thread(this.startDrive);
@@ -527,11 +526,11 @@ namespace MirrorFs
             drive.Dokan.Unmount();
             drive.Thread.Join(800);
             drive.Thread.Abort();
-            for (int num = this.lvwMapped.Items.Count - 1; num >= 0; num += -1)
+            for (int i = this.lvwMapped.Items.Count - 1; i >= 0; i--)
             {
-                if ((Drive)this.lvwMapped.Items[num].Tag == drive)
+                if ((Drive)this.lvwMapped.Items[i].Tag == drive)
                 {
-                    this.lvwMapped.Items.RemoveAt(num);
+                    this.lvwMapped.Items.RemoveAt(i);
                 }
             }
             if (!this.closing)
@@ -542,11 +541,11 @@ namespace MirrorFs
 
         private Drive getDrive(char drive)
         {
-            foreach (Drive lstDrive in this.lstDrives)
+            foreach (Drive item in this.lstDrives)
             {
-                if (lstDrive.DriveLetter == drive)
+                if (item.DriveLetter == drive)
                 {
-                    return lstDrive;
+                    return item;
                 }
             }
             return null;
@@ -619,12 +618,12 @@ namespace MirrorFs
         {
             try
             {
-                string text = Program.AppPath + "drives.xml";
-                if (!File.Exists(text))
+                string fileName = Program.AppPath + "drives.xml";
+                if (!File.Exists(fileName))
                 {
                     return;
                 }
-                using (Stream stream = File.Open(text, FileMode.Open))
+                using (Stream stream = File.Open(fileName, FileMode.Open))
                 {
                     XmlSerializer xmlSerializer = new XmlSerializer(typeof(List<Drive>));
                     List<Drive> list = (List<Drive>)xmlSerializer.Deserialize(stream);
