@@ -179,7 +179,7 @@ namespace MirrorFs
             this.btnUnmap.UseVisualStyleBackColor = true;
             this.btnUnmap.Click += this.btnUnmap_Click;
             resources.ApplyResources(this.lvwMapped, "lvwMapped");
-            this.lvwMapped.Columns.AddRange(new ColumnHeader[2]
+            this.lvwMapped.Columns.AddRange(new ColumnHeader[]
             {
                 this.clmTarget,
                 this.clmSource
@@ -210,7 +210,7 @@ namespace MirrorFs
             this.grpBuffering.Name = "grpBuffering";
             this.grpBuffering.TabStop = false;
             resources.ApplyResources(this.numBuffer, "numBuffer");
-            this.numBuffer.Maximum = new decimal(new int[4]
+            this.numBuffer.Maximum = new decimal(new int[]
             {
                 1024000000,
                 0,
@@ -218,7 +218,7 @@ namespace MirrorFs
                 0
             });
             this.numBuffer.Name = "numBuffer";
-            this.numBuffer.Value = new decimal(new int[4]
+            this.numBuffer.Value = new decimal(new int[]
             {
                 32768,
                 0,
@@ -280,7 +280,7 @@ namespace MirrorFs
             this.ntfMirrorFs.ContextMenuStrip = this.cntMirrorFs;
             this.ntfMirrorFs.DoubleClick += this.ntfMirrorFs_DoubleClick;
             resources.ApplyResources(this.cntMirrorFs, "cntMirrorFs");
-            this.cntMirrorFs.Items.AddRange(new ToolStripItem[2]
+            this.cntMirrorFs.Items.AddRange(new ToolStripItem[]
             {
                 this.showWindowToolStripMenuItem,
                 this.exitToolStripMenuItem
@@ -293,14 +293,14 @@ namespace MirrorFs
             this.exitToolStripMenuItem.Name = "exitToolStripMenuItem";
             this.exitToolStripMenuItem.Click += this.exitToolStripMenuItem_Click;
             resources.ApplyResources(this.mnuStrip, "mnuStrip");
-            this.mnuStrip.Items.AddRange(new ToolStripItem[2]
+            this.mnuStrip.Items.AddRange(new ToolStripItem[]
             {
                 this.fileToolStripMenuItem,
                 this.helpToolStripMenuItem
             });
             this.mnuStrip.Name = "mnuStrip";
             resources.ApplyResources(this.fileToolStripMenuItem, "fileToolStripMenuItem");
-            this.fileToolStripMenuItem.DropDownItems.AddRange(new ToolStripItem[2]
+            this.fileToolStripMenuItem.DropDownItems.AddRange(new ToolStripItem[]
             {
                 this.registerInAutostartToolStripMenuItem,
                 this.deleteFromAutostartToolStripMenuItem
@@ -313,7 +313,7 @@ namespace MirrorFs
             this.deleteFromAutostartToolStripMenuItem.Name = "deleteFromAutostartToolStripMenuItem";
             this.deleteFromAutostartToolStripMenuItem.Click += this.deleteFromAutostartToolStripMenuItem_Click;
             resources.ApplyResources(this.helpToolStripMenuItem, "helpToolStripMenuItem");
-            this.helpToolStripMenuItem.DropDownItems.AddRange(new ToolStripItem[1]
+            this.helpToolStripMenuItem.DropDownItems.AddRange(new ToolStripItem[]
             {
                 this.aboutToolStripMenuItem
             });
@@ -528,7 +528,7 @@ namespace MirrorFs
             drive.Thread.Abort();
             for (int i = this.lvwMapped.Items.Count - 1; i >= 0; i--)
             {
-                if ((Drive)this.lvwMapped.Items[i].Tag == drive)
+                if (this.lvwMapped.Items[i].Tag == drive)
                 {
                     this.lvwMapped.Items.RemoveAt(i);
                 }
@@ -644,7 +644,7 @@ namespace MirrorFs
         private void registerInAutostartToolStripMenuItem_Click(object sender, EventArgs e)
         {
             RegistryKey registryKey = Registry.CurrentUser.CreateSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run");
-            registryKey.SetValue("MirrorFs", Application.ExecutablePath.ToString() + " --hide");
+            registryKey.SetValue("MirrorFs", Application.ExecutablePath + " --hide");
         }
 
         private void deleteFromAutostartToolStripMenuItem_Click(object sender, EventArgs e)
