@@ -20,7 +20,7 @@ namespace MirrorFs
 
         private string source;
 
-        private char drive;
+        private char driveLetter;
 
         private bool readOnly;
 
@@ -155,11 +155,11 @@ namespace MirrorFs
         {
             get
             {
-                return this.drive;
+                return this.driveLetter;
             }
             set
             {
-                this.drive = value;
+                this.driveLetter = value;
             }
         }
 
